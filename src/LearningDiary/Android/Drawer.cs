@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Support.V4.App;
 using Android.Support.V4.Widget;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 using System;

@@ -8,44 +8,26 @@ using Android.Views;
 using Android.Content;
 using Android.Widget;
 using Android.OS;
-using Android.Util;
-using Android.Telephony;
 
 using LearningDiary.Common;
 using GarraTro.RestModels;
-using Java.Util.Zip;
-using Android.Provider;
-using Android.Database;
 using Android.Content.Res;
 using RestSharp;
 using RestSharp.Deserializers;
 
-using Android.Graphics.Drawables;
-using Java.Interop;
 using Android.Graphics;
-using ZalbeFen;
-using Font = ZalbeFen.Font;
 
-using Org.Apache.Http.Client.Entity;
 
-using Org.Apache.Http.Client.Methods;
 
-using Org.Apache.Http.Impl.Client;
 using Math = System.Math;
 using View = Android.Views.View;
-using Process = Android.OS.Process;
-using InputTypes = Android.Text.InputTypes;
-using Android.Net;
 
-using Environment = Android.OS.Environment;
 using Stream = System.IO.Stream;
 using FileMode = System.IO.FileMode;
 using FileAccess = System.IO.FileAccess;
 using FileShare = System.IO.FileShare;
 using File = System.IO.File;
-using Bitmap = Android.Graphics.Bitmap;
  
-using Android.Media;
 
 
 namespace LearningDiary.Android

@@ -9,7 +9,6 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using RestSharp;
 using GarraTro.RestModels.Responses;
-using Android.Util;
 using LearningDiary.Common;
 
 

@@ -34,6 +34,7 @@ namespace LearningDiary.Android
             var settings = new LearningDiary.Common.Settings().Load();
             settings.ProfessionId = profession.ProfessionId;
             settings.Save();
+            new Synchronizer().UpdateProfession(settings);
 
             // tell the system we're ok and then finish
             this.SetResult(Result.Ok);

@@ -7,7 +7,6 @@ using Android.Widget;
 using GarraTro.RestModels;
 using LearningDiary.Common;
 using RestSharp;
-using LearningDiary.Common.Entities;
 
 
 namespace LearningDiary.Android

@@ -24,6 +24,7 @@ namespace LearningDiary.Android
             tab.Select();
             tab.TabSelected += (sender, args) =>
             {
+                args.FragmentTransaction.Replace(global::Android.Resource.Id.Content, new ResourcesFragment());
             };
 
             ActionBar.AddTab(tab);
@@ -32,6 +33,7 @@ namespace LearningDiary.Android
             tab.SetText("Tags & Roles");
             tab.TabSelected += (sender, args) =>
             {
+                args.FragmentTransaction.Replace(global::Android.Resource.Id.Content, new TagManagementFragment());
             };
 
             ActionBar.AddTab(tab);
@@ -40,6 +42,7 @@ namespace LearningDiary.Android
             tab.SetText("Analysis");
             tab.TabSelected += (sender, args) =>
             {
+                args.FragmentTransaction.Replace(global::Android.Resource.Id.Content, new AnalysisFragment());
             };
 
             ActionBar.AddTab(tab);
@@ -48,6 +51,7 @@ namespace LearningDiary.Android
             tab.SetText("Settings");
             tab.TabSelected += (sender, args) =>
             {
+                args.FragmentTransaction.Replace(global::Android.Resource.Id.Content, new SettingsFragment());
             };
 
             ActionBar.AddTab(tab);

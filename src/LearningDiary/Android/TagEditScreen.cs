@@ -16,7 +16,6 @@ using GarraTro.RestModels;
 using Android.Content.Res;
 using Android.Graphics;
 
-using ZalbeFen;
 
 
 namespace LearningDiary.Android

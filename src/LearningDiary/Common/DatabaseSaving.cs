@@ -35,11 +35,10 @@ namespace LearningDiary.Common
                 //ensure version ID is carried over, as this won't have been serialised correctly if the caller is using
                 //a readonly deserialised copy of the resource (ResourceWithProperties)
                 resource.VersionId = App.Database.Get<Resource>(resource.ResourceId).VersionId;
-
-                // This overload only writes when the resource already exists; a new resource is
-                // not inserted here.
-                App.Database.InsertOrReplace(resource, typeof(Resource));
             }
+
+            // A new resource is inserted, an existing one replaced.
+            App.Database.InsertOrReplace(resource, typeof(Resource));
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace LearningDiary.Common
 		{
 			get
 			{
-				return "https://api.diary-service.example/";
+				return System.Environment.GetEnvironmentVariable("DIARY_API_URL") ?? "https://api.diary-service.example/";
 			}
 		}
 		

@@ -140,8 +140,8 @@ public class Synchronizer
                     payload.SpecifyDateTimeKindsForSerialization();
                     request.AddBody (payload);
                     IRestResponse<ResourcePostResponse> response = client.Execute<ResourcePostResponse> (request);
-                    // Gone is treated as handled: the resource is marked unmodified and not
-                    // deleted locally, instead of being retried.
+                    // Gone is treated as handled: the server no longer has the resource, so it is
+                    // marked unmodified and deleted locally, instead of being retried.
                     if (response.ResponseStatus == ResponseStatus.Completed && (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Gone)) {
                         ResourcePostResponse data = response.Data;
                         
@@ -167,7 +167,7 @@ public class Synchronizer
                             }
                         }
                         else if (response.StatusCode == HttpStatusCode.Gone) {
-                            App.Database.Execute ("UPDATE Resource SET ModifiedSinceLastSync=0, Deleted=0 WHERE ResourceId=?",
+                            App.Database.Execute ("UPDATE Resource SET ModifiedSinceLastSync=0, Deleted=1 WHERE ResourceId=?",
                                                   new object[] {
                                 r.ResourceId
                             });
