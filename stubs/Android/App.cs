@@ -20,15 +20,11 @@ namespace Android.App
         public string Label { get; set; }
         public bool MainLauncher { get; set; }
         public string Theme { get; set; }
-        public string Icon { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public class ApplicationAttribute : Attribute
-    {
-        public string Label { get; set; }
-    }
+    public class ApplicationAttribute : Attribute { }
 
     public class Application : Context
     {
@@ -56,7 +52,6 @@ namespace Android.App
 
         public Intent Intent { get; set; }
         public string Title { get; set; }
-        public bool IsFinishing { get; private set; }
         public View Content => content;
         public FragmentManager FragmentManager { get; }
         public readonly List<Dialog> Dialogs = new List<Dialog>();
@@ -133,11 +128,7 @@ namespace Android.App
             ResultData = data;
         }
 
-        public void Finish()
-        {
-            IsFinishing = true;
-            Host.Remove(this);
-        }
+        public void Finish() => Host.Remove(this);
 
         public override void StartActivity(Intent intent) => Host.Start(intent, this, -1);
         public void StartActivityForResult(Intent intent, int requestCode) => Host.Start(intent, this, requestCode);
@@ -179,7 +170,6 @@ namespace Android.App
         public bool HasOptionsMenu { get; private set; }
         internal bool Created;
         public FragmentManager FragmentManager => Activity.FragmentManager;
-        public Android.Content.Res.Resources Resources => Activity.Resources;
 
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
@@ -299,7 +289,7 @@ namespace Android.App
         public void PerformButton(string which)
         {
             var button = Buttons[which];
-            button.Handler?.Invoke(this, new DialogClickEventArgs(which == "positive" ? -1 : which == "negative" ? -2 : -3));
+            button.Handler?.Invoke(this, new DialogClickEventArgs());
             Dismiss();
         }
 

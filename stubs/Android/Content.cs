@@ -90,15 +90,7 @@ namespace Android.Content
         void Dismiss();
     }
 
-    public class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which)
-        {
-            Which = which;
-        }
-
-        public int Which { get; }
-    }
+    public class DialogClickEventArgs : EventArgs { }
 }
 
 namespace Android.Content.PM
@@ -138,7 +130,6 @@ namespace Android.Content.Res
     public class Resources
     {
         public Android.Graphics.Color GetColor(int id) => Android.Graphics.Color.ParseColor(Host.Value("color", Host.Name("Color", id)));
-        public string GetString(int id) => Host.Value("string", Host.Name("String", id));
     }
 
     public class AssetManager
@@ -149,7 +140,7 @@ namespace Android.Content.Res
 
 namespace Android.OS
 {
-    public enum BuildVersionCodes { Lollipop = 21, M = 23 }
+    public enum BuildVersionCodes { M = 23 }
 
     public class Bundle
     {
@@ -158,7 +149,6 @@ namespace Android.OS
         public int GetInt(string key) => Values.TryGetValue(key, out var value) ? (int)value : 0;
         public bool GetBoolean(string key) => Values.TryGetValue(key, out var value) && (bool)value;
         public string GetString(string key) => Values.TryGetValue(key, out var value) ? (string)value : null;
-        public void PutInt(string key, int value) => Values[key] = value;
     }
 
     public static class Build

@@ -37,12 +37,11 @@ namespace Android.Views
         public virtual bool Enabled { get; set; } = true;
         public int Top { get; set; }
         public bool VerticalScrollBarEnabled { get; set; }
-        public Color? BackgroundColor { get; private set; }
         public event EventHandler Click;
         public event EventHandler<LongClickEventArgs> LongClick;
 
         public virtual IEnumerable<View> Children => Enumerable.Empty<View>();
-        public void SetBackgroundColor(Color color) => BackgroundColor = color;
+        public void SetBackgroundColor(Color color) { }
         public void SetPadding(int left, int top, int right, int bottom) { }
         public bool RequestFocus() => true;
         public void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
@@ -149,5 +148,5 @@ namespace Android.Views
 
 namespace Android.Views.InputMethods
 {
-    public enum ImeAction { None = 1, Go = 2, Done = 6 }
+    public enum ImeAction { Done = 6 }
 }

@@ -57,7 +57,6 @@ namespace Android.Widget
 
         public Typeface Typeface { get; set; }
         public bool Bold { get; private set; }
-        public Color? TextColor { get; private set; }
         public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
         public event EventHandler<EditorActionEventArgs> EditorAction;
 
@@ -67,7 +66,7 @@ namespace Android.Widget
             Bold = style == TypefaceStyle.Bold;
         }
 
-        public void SetTextColor(Color color) => TextColor = color;
+        public void SetTextColor(Color color) { }
         public void SetImeActionLabel(string label, ImeAction actionId) { }
 
         /// <summary>The keyboard's action key, as pressed on this field.</summary>

@@ -41,6 +41,7 @@ namespace DeviceStub
         /// <summary>Runs one command (see DESIGN.md) and returns the screen after it.</summary>
         public string Run(string command)
         {
+            Host.RunPending();
             Host.Toasts.Clear();
             var words = command.Trim().Split(' ', 3);
             var arg = words.Length > 1 ? words[1] : null;

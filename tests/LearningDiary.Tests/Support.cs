@@ -1,4 +1,8 @@
 using System;
+using System.Linq;
+using System.Threading;
+using DeviceStub;
+using Xunit;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -53,6 +57,39 @@ namespace LearningDiary.Tests
             App.SetDatabaseConnection(new SQLite.SQLiteConnection(Statics.DbPath));
             Helpers.CreateDatabaseTables();
             return files;
+        }
+    }
+
+    public static class Devices
+    {
+        public static Device NewDevice() => new Device(Directory.CreateTempSubdirectory("device-").FullName);
+
+        public static Device LoggedIn()
+        {
+            var device = NewDevice();
+            device.Run("tap buttonWelcomeLogin");
+            device.Run("type inputEmail alice@example.com");
+            device.Run("type inputPass password1");
+            device.Run("tap buttonLogin");
+            device.Wait("== DrawerScreen");
+            return device;
+        }
+
+        /// <summary>Runs an action that starts a sync and waits until the sync has stored its time.</summary>
+        public static void Synced(Action action)
+        {
+            var last = LastSync();
+            action();
+            Until(() => LastSync() > last);
+        }
+
+        // Read without Settings.Load, which would store defaults if it ran while the sync saves.
+        static DateTime LastSync() => App.Database.Table<Settings>().FirstOrDefault()?.LastSyncLocal ?? DateTime.MinValue;
+
+        public static void Until(Func<bool> condition)
+        {
+            for (var until = DateTime.Now.AddSeconds(30); !condition(); Thread.Sleep(50))
+                Assert.True(DateTime.Now < until, "timed out");
         }
     }
 }
