@@ -77,9 +77,22 @@ namespace LearningDiary.Tests
             device.Wait("\"Account locked\"");
             device.Run("button neutral");
 
+            Environment.SetEnvironmentVariable("DIARY_API_URL", server.Url + "missing/");
+            device.Run("tap buttonLogin");
+            device.Wait("\"Server error\"");
+            device.Run("button neutral");
             server.GoOffline();
             Assert.Contains("\"No network connection\"", device.Run("tap buttonLogin"));
             Assert.False(new Settings().Load().LoggedIn);
+        }
+
+        [Fact]
+        public void SyncingThatFailsSaysSoAndGoesBack()
+        {
+            using var server = new Server();
+            var device = Devices.NewDevice();
+            Assert.Contains("\"It wasn't possible to sync\"", device.Run("start SyncingScreen"));
+            Assert.Contains("== WelcomeScreen", device.Run("button neutral"));
         }
 
         [Fact]

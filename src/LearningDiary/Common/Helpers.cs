@@ -251,7 +251,7 @@ namespace LearningDiary.Common
             {
                 // Reachability is judged by a real request with a 5-second timeout, so this can
                 // block the calling thread that long.
-                var client = new RestClient(Environment.GetEnvironmentVariable("NETWORK_CHECK_URL") ?? "http://www.google.com/") {Timeout = 5000};
+                var client = new RestClient(System.Environment.GetEnvironmentVariable("NETWORK_CHECK_URL") ?? "http://www.google.com/") {Timeout = 5000};
                 var request = new RestRequest("", Method.GET);
 
                 var response = client.Execute(request);
