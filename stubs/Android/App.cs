@@ -38,7 +38,6 @@ namespace Android.App
     {
         readonly FrameLayout content;
         IMenu menu;
-        bool resumed;
         internal Activity Caller;
         internal int RequestCode = -1;
         public Result ResultCode { get; private set; }
@@ -94,12 +93,12 @@ namespace Android.App
 
         internal void Resume()
         {
-            resumed = true;
+            Resumed = true;
             OnResume();
             foreach (var fragment in FragmentManager.Fragments) fragment.OnResume();
         }
 
-        internal bool Resumed => resumed;
+        internal bool Resumed { get; private set; }
 
         /// <summary>Chooses a menu item: the activity first, then its fragments.</summary>
         public void SelectMenuItem(IMenuItem item)
