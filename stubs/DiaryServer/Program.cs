@@ -1,4 +1,5 @@
-// Stand-in for the diary web service: an in-memory minimal API seeded from data.json.
+// Stand-in for the diary web service: an in-memory minimal API seeded from data.json; with
+// --state FILE it starts from that file when it exists and writes its whole state there after each change.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,6 +47,7 @@ namespace DiaryServerStub
     {
         public const int MaxFailures = 5;
         public static readonly TimeSpan LockoutTime = TimeSpan.FromMinutes(10);
+        static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { PropertyNameCaseInsensitive = true, IgnoreReadOnlyProperties = true };
 
         public static void Main(string[] args)
         {
@@ -61,11 +63,13 @@ namespace DiaryServerStub
             return app;
         }
 
-        public static DiaryData Load(string dataPath = null)
+        /// <summary>A saved state as it was written, else data.json with every time set to its DataTime.</summary>
+        public static DiaryData Load(string dataPath = null, string statePath = null)
         {
-            var path = dataPath ?? Path.Combine(AppContext.BaseDirectory, "data.json");
-            var data = JsonSerializer.Deserialize<DiaryData>(File.ReadAllText(path),
-                new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+            var saved = statePath != null && File.Exists(statePath);
+            var path = saved ? statePath : dataPath ?? Path.Combine(AppContext.BaseDirectory, "data.json");
+            var data = JsonSerializer.Deserialize<DiaryData>(File.ReadAllText(path), JsonOptions);
+            if (saved) return data;
             var t0 = data.DataTime = DateTime.SpecifyKind(data.DataTime, DateTimeKind.Utc);
             foreach (var t in data.Templates) { t.DateCreated = t.DateCreated == default ? t0 : t.DateCreated; t.DateModified = t0; }
             foreach (var a in data.Appraisals) { a.Modified = t0; a.Item.DateLastModified = t0; }
@@ -91,8 +95,15 @@ namespace DiaryServerStub
                 o.SerializerOptions.IgnoreReadOnlyProperties = true;
             });
             var app = builder.Build();
-            var data = Load(dataPath);
+            var statePath = app.Configuration["state"];
+            var data = Load(dataPath, statePath);
             var gate = new object();
+
+            // Called under the gate after each change.
+            void Save()
+            {
+                if (statePath != null) File.WriteAllText(statePath, JsonSerializer.Serialize(data, JsonOptions));
+            }
 
             UserRecord Auth(HttpContext ctx)
             {
@@ -129,9 +140,11 @@ namespace DiaryServerStub
                             rec.LockedUntil = now + LockoutTime;
                             resp.LockedOut = true;
                         }
+                        Save();
                         return resp;
                     }
                     rec.Failures = 0;
+                    Save();
                     resp.PasswordCorrect = resp.Success = true;
                     resp.UserDetails = rec.User;
                     return resp;
@@ -161,6 +174,7 @@ namespace DiaryServerStub
                     tag.ModifiedSinceLastSync = false;
                     existing.Item = tag;
                     resp.ServerTagId = tag.TagId;
+                    Save();
                     return Results.Ok(resp);
                 }
             });
@@ -203,6 +217,7 @@ namespace DiaryServerStub
                     entry.Item = res;
                     resp.ServerResourceId = res.ResourceId;
                     resp.ServerVersionId = res.VersionId;
+                    Save();
                     return Results.Ok(resp);
                 }
             });
@@ -245,6 +260,7 @@ namespace DiaryServerStub
                     var rec = Auth(ctx);
                     if (rec == null) return Results.Unauthorized();
                     rec.User.ProfessionId = id;
+                    Save();
                     return Results.Ok(new UserUpdateResponse { Success = true, Message = "Profession updated" });
                 }
             });

@@ -56,10 +56,23 @@ namespace LearningDiary.Tests
             Assert.Equal("Spacers and peak flow", Value(-1, 204).ValueString);
             Assert.Equal(1m, Value(-1, 205).ValueInt);
 
+            // Online, the editor's own sync gives the entry its server id; the row opens it under that id.
             Environment.SetEnvironmentVariable("NETWORK_CHECK_URL", server.Url);
-            Devices.Synced(() => device.Run("pull refresher"));
-            Assert.Equal(1000, App.Database.Table<Resource>().Single(r => r.Title == "Inhaler workshop").ResourceId);
+            device.Run("item resourceList 0");
+            device.Run("type resourceeditscreen_edittitle Inhaler technique workshop");
+            device.Run("menu menu_settings_done");
+            device.Wait("== DrawerScreen");
+            Assert.Equal(1000, App.Database.Table<Resource>().Single(r => r.Title == "Inhaler technique workshop").ResourceId);
             Assert.Equal(5, DatabaseRetrieval.ValuesForResource(1000).Count);
+            screen = device.Run("item resourceList 0");
+            Assert.Contains("resourceeditscreen_edittitle EditText \"Inhaler technique workshop\"", screen);
+            Assert.Contains("\"Credits\" | propertyValue TextView \"2.5\"", screen);
+            device.Run("type resourceeditscreen_edittitle Inhaler workshop");
+            device.Run("menu menu_settings_done");
+            device.Wait("== DrawerScreen");
+            Assert.Equal(2, App.Database.Find<Resource>(1000).VersionId);
+
+            Devices.Synced(() => device.Run("pull refresher"));
             Assert.DoesNotContain("(refreshing)", device.Screen);
         }
 
@@ -84,7 +97,8 @@ namespace LearningDiary.Tests
 
             device.Run("item resourceList 0");
             device.Run("tap resourceeditscreen_deletebutton");
-            Devices.Synced(() => Assert.DoesNotContain("Teaching skills course", device.Run("button positive")));
+            Devices.Synced(() => device.Run("button positive"));
+            Assert.DoesNotContain("Teaching skills course", device.Wait("== DrawerScreen"));
             Assert.True(App.Database.Find<Resource>(101) is { Deleted: true, ModifiedSinceLastSync: false });
         }
     }

@@ -145,35 +145,38 @@ namespace LearningDiary.Tests
         public void RolesAndTagsAreAddedRenamedAndDeleted()
         {
             using var server = new Server();
-            var device = WithoutAccount();
+            var device = Devices.LoggedIn();
             device.Run("home");
             device.Run("item leftDrawer 1");
             device.Run("menu menu_add");
             Assert.Contains("== TagEditScreen: New role", device.Run("tap role"));
             device.Run("type tageditscreen_editname Nursing");
-            Assert.Contains("[0] nameText TextView \"Nursing\" bold", device.Run("menu menu_settings_done"));
+            Devices.Synced(() => Assert.Contains("[3] nameText TextView \"Nursing\" bold", device.Run("menu menu_settings_done")));
 
             device.Run("menu menu_add");
             device.Run("tap tag");
             device.Run("type tageditscreen_editname Wounds");
-            Assert.Contains("tageditscreen_roleselect Spinner \"Nursing\"", device.Run("select tageditscreen_roleselect 1"));
+            Assert.Contains("tageditscreen_roleselect Spinner \"Nursing\"", device.Run("select tageditscreen_roleselect 2"));
             Assert.Contains("Save your changes?", device.Run("back"));
-            Assert.Contains("[1] nameText TextView \"  Wounds\"", device.Run("button positive"));
-            var role = App.Database.Table<Tag>().Single(t => t.IsParent);
-            Assert.True(role.TagId < 0);
-            Assert.Equal(role.TagId, App.Database.Table<Tag>().Single(t => !t.IsParent).ParentId);
+            Devices.Synced(() => Assert.Contains("[4] nameText TextView \"  Wounds\"", device.Run("button positive")));
+            var role = App.Database.Table<Tag>().Single(t => t.Title == "Nursing");
+            Assert.Equal(1000, role.TagId);
+            Assert.Equal(role.TagId, App.Database.Table<Tag>().Single(t => t.Title == "Wounds").ParentId);
 
-            device.Run("item tagList 1");
+            // The row opens the tag under the id that the sync gave it after the list was shown.
+            var screen = device.Run("item tagList 4");
+            Assert.Contains("tageditscreen_editname EditText \"Wounds\"", screen);
             device.Run("type tageditscreen_editname Wound care");
             device.Run("back");
-            Assert.Contains("\"  Wound care\"", device.Run("button positive"));
+            Devices.Synced(() => Assert.Contains("\"  Wound care\"", device.Run("button positive")));
+            Assert.Equal(1001, App.Database.Table<Tag>().Single(t => t.Title == "Wound care").TagId);
 
-            device.Run("item tagList 1");
+            device.Run("item tagList 4");
             Assert.Contains("== DrawerScreen", device.Run("back"));
-            device.Run("item tagList 1");
+            device.Run("item tagList 4");
             device.Run("tap tageditscreen_deletebutton");
-            Assert.DoesNotContain("Wound", device.Run("button positive"));
-            Assert.True(App.Database.Table<Tag>().Single(t => !t.IsParent).Deleted);
+            Devices.Synced(() => Assert.DoesNotContain("Wound", device.Run("button positive")));
+            Assert.True(App.Database.Find<Tag>(1001).Deleted);
         }
 
         [Fact]

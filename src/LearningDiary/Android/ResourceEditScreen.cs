@@ -173,8 +173,10 @@ namespace LearningDiary.Android
                 .Select (p => new PropertyValue { ResourceId = Entry.ResourceId, PropertyId = p.PropertyId, ValueInt = p.ValueInt, ValueDate = p.ValueDate, ValueString = p.ValueString })
                 .ToList ();
             Entry.SaveToDatabase (values);
-            new Synchronizer ().SyncEverything ();
-            Finish ();
+            // The editor closes when its sync is done, so the list reloads with the server's id.
+            var sync = new Synchronizer ();
+            sync.SyncComplete += result => RunOnUiThread (Finish);
+            sync.SyncEverything ();
         }
 
         public override bool OnCreateOptionsMenu (IMenu menu)

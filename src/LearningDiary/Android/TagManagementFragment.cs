@@ -26,13 +26,19 @@ namespace LearningDiary.Android
         {
             var view = inflater.Inflate(Resource.Layout.TagManagementFragment, container, false);
             list = view.FindViewById<ListView>(Resource.Id.tagList);
-            list.ItemClick += (sender, e) => OpenTag(options[e.Position].Id, false);
+            // Reloaded first: a sync may have given the row's tag its server id since the list was shown.
+            list.ItemClick += (sender, e) => { LoadOptions(); OpenTag(options[e.Position].Id, false); };
             return view;
         }
 
         public override void OnResume()
         {
             base.OnResume();
+            LoadOptions();
+        }
+
+        void LoadOptions()
+        {
             options = AndroidHelpers.TagsToGenericOptions(DatabaseRetrieval.AllRolesAndTags());
             list.Adapter = new GenericSelectDialog.GenericSelectDialogAdapter(Activity, options);
         }
