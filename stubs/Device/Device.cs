@@ -1,5 +1,6 @@
 // Stand-in device: a console program that runs the app on the Android stand-in, reads commands and prints the screen.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -55,7 +56,7 @@ namespace DeviceStub
                 case "longtap": Find<View>(arg).PerformLongClick(); break;
                 case "item": Find<AbsListView>(arg).PerformItemClick(int.Parse(words[2])); break;
                 case "select": Find<Spinner>(arg).SetSelection(int.Parse(words[2])); break;
-                case "tab": top.ActionBar.SelectTab(top.ActionBar.Tabs[int.Parse(arg)]); break;
+                case "tab": top.ActionBar.SelectTab(Tabs(top.ActionBar)[int.Parse(arg)]); break;
                 case "menu": top.SelectMenuItem(Enumerable.Range(0, top.OptionsMenu.Size()).Select(top.OptionsMenu.GetItem).First(i => Host.Name("Id", i.ItemId) == arg)); break;
                 case "home": top.SelectMenuItem(new MenuItem { ItemId = Android.Resource.Id.Home }); break;
                 case "pull": Find<SwipeRefreshLayout>(arg).Pull(); break;
@@ -96,7 +97,7 @@ namespace DeviceStub
                 Host.Layout(top.Content);
                 var screen = new StringBuilder($"== {top.GetType().Name}: {top.Title} ==\n");
                 var bar = top.ActionBar;
-                if (bar.Tabs.Any()) screen.AppendLine("tabs: " + string.Join(" | ", bar.Tabs.Select(t => (t == bar.SelectedTab ? "*" : "") + t.Text)));
+                if (Tabs(bar).Any()) screen.AppendLine("tabs: " + string.Join(" | ", bar.Tabs.Select(t => (t == bar.SelectedTab ? "*" : "") + t.Text)));
                 var menu = top.OptionsMenu;
                 if (menu.Size() > 0)
                     screen.AppendLine("menu: " + string.Join(" | ", Enumerable.Range(0, menu.Size()).Select(menu.GetItem).Select(i => $"{Host.Name("Id", i.ItemId)} \"{i.Title}\"")));
@@ -114,6 +115,10 @@ namespace DeviceStub
                 return screen.ToString();
             }
         }
+
+        // Tabs show, and can be tapped, only in tab navigation mode.
+        static List<ActionBar.Tab> Tabs(ActionBar bar) =>
+            bar.NavigationMode == ActionBarNavigationMode.Tabs ? bar.Tabs : new List<ActionBar.Tab>();
 
         static View[] Shown(View view) =>
             view is DrawerLayout drawer && !drawer.Open ? view.Children.Where(c => c != drawer.DrawerView).ToArray() : view.Children.ToArray();

@@ -118,8 +118,10 @@ namespace DiaryServerStub
 
             app.MapGet("/", () => "Diary server");
 
-            app.MapGet("/authenticate", (string email, string password) =>
+            app.MapPost("/authenticate", async (HttpContext ctx) =>
             {
+                var form = await ctx.Request.ReadFormAsync();
+                string email = form["email"], password = form["password"];
                 lock (gate)
                 {
                     var now = DateTime.UtcNow;
@@ -194,8 +196,7 @@ namespace DiaryServerStub
                         entry = data.Resources.FirstOrDefault(r => r.Item.ResourceId == res.ResourceId);
                         if (entry == null || entry.UserId != userId || entry.Item.Deleted)
                         {
-                            resp.Status = "Gone";
-                            return Results.Json(resp, statusCode: StatusCodes.Status410Gone);
+                            return Results.StatusCode(StatusCodes.Status410Gone);
                         }
                         res.VersionId = entry.Item.VersionId + 1;
                         res.DateCreated = entry.Item.DateCreated;

@@ -46,6 +46,10 @@ public class CommonTests
 
         new Settings { ProfessionId = 7 }.Save();
         Assert.Equal(new[] { 3, 1, 4 }, Helpers.TemplatesForCurrentProfession().Select(t => t.TemplateId));
+
+        Add(new Profession { ProfessionId = 8, Name = "Other", TemplateIds = "" });
+        new Settings { ProfessionId = 8 }.Save();
+        Assert.Empty(Helpers.TemplatesForCurrentProfession());
     }
 
     [Fact]
@@ -209,6 +213,7 @@ public class CommonTests
     {
         Assert.Equal("The quick...", Helpers.Shorten("The quick brown fox", 15));
         Assert.Equal("The quick br...", Helpers.Shorten("The quick brown fox", 15, false));
+        Assert.Equal("Pneumonoultr...", Helpers.Shorten("Pneumonoultramicroscopic", 15));
         Assert.Equal("Short text", Helpers.Shorten("  Short text ", 15));
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -123,7 +124,8 @@ namespace LearningDiary.Tests
             device.Run("item list 0");
             Assert.Equal(4, new Settings().Load().ProfessionId);
             using var http = new HttpClient();
-            Devices.Until(() => http.GetStringAsync(server.Url + "authenticate?email=alice@example.com&password=password1").Result.Contains("\"ProfessionId\":4"));
+            Devices.Until(() => http.PostAsync(server.Url + "authenticate", new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = "alice@example.com", ["password"] = "password1" }))
+                .Result.Content.ReadAsStringAsync().Result.Contains("\"ProfessionId\":4"));
         }
 
         [Fact]

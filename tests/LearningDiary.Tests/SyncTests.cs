@@ -10,6 +10,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using GarraTro.RestModels;
 using LearningDiary.Common;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Xunit;
 
 namespace LearningDiary.Tests
@@ -180,6 +182,26 @@ namespace LearningDiary.Tests
                 return counts.Item1 == 3 && counts.Item2 == 4;
             }, 30000);
             Assert.True(done, "Seed.db has " + counts.Item1 + " templates, " + counts.Item2 + " professions");
+
+            // An OK answer without the lists fails on the download's thread, which logs it and ends.
+            var emptyServer = WebApplication.Create();
+            emptyServer.Urls.Add("http://127.0.0.1:0");
+            emptyServer.MapGet("/templates", () => Results.Content("{}", "application/json"));
+            emptyServer.StartAsync().Wait();
+            Environment.SetEnvironmentVariable("DIARY_API_URL", emptyServer.Urls.First() + "/");
+            var console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                Seed.GetSeedDataFromServer();
+                Devices.Until(() => log.ToString().Length > 0);
+            }
+            finally
+            {
+                Console.SetOut(console);
+                emptyServer.StopAsync().Wait();
+            }
         }
     }
 }

@@ -92,7 +92,7 @@ namespace LearningDiary.Android
 	    public static GenericSelectDialog NewInstance (Bundle bundle, string titleText, string closeText, string noItemsText, bool multiSelect = false)
 	    {
 		    // The fields are set only in NewInstance. A fragment rebuilt by the system through the
-		    // default constructor would have them empty and Options null.
+		    // default constructor has them empty and Options null, so it closes at once.
 		    return new GenericSelectDialog {
 			    Arguments = bundle,
 			    _titleText = titleText,
@@ -110,6 +110,10 @@ namespace LearningDiary.Android
 
 	    public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
+			if (Options == null) {
+				Dismiss ();
+				return null;
+			}
 			var view = inflater.Inflate (Resource.Layout.generic_select_dialog, container, false);
 
             // The window title is turned off because the layout shows its own title text.
@@ -133,12 +137,12 @@ namespace LearningDiary.Android
                     Options[e.Position].Selected = !Options[e.Position].Selected;
                 }
                 else {
-                    // In single-select mode, exactly the tapped option ends up selected. The tick
-                    // is refreshed only on the tapped view, so other visible rows stay stale until
-                    // they are rebound.
+                    // In single-select mode, exactly the tapped option ends up selected. The rows
+                    // are rebound, so the tick leaves the row that had it.
                     for (int i = 0; i < Options.Count; i++) {
                         Options [i].Selected = i == e.Position;
                     }
+                    ((GenericSelectDialogAdapter) lv.Adapter).NotifyDataSetChanged ();
                 }
 
                 UpdateSelectedTick (e.View, Options [e.Position].Selected);
@@ -257,9 +261,8 @@ namespace LearningDiary.Android
             view.FindViewById<TextView> (Resource.Id.titleText).Text = _title;
 
             view.FindViewById<TextView> (Resource.Id.doneText).Click += delegate {
-                // Done raises EditingFinished, and Dismiss then triggers OnDismiss, which raises
-                // it again. Handlers run twice on Done and once on any other dismissal.
-                if (EditingFinished != null) EditingFinished ();
+                // Dismiss triggers OnDismiss, which raises EditingFinished, so handlers run once on
+                // Done as on any other dismissal.
                 Dismiss ();
             };
 
@@ -347,11 +350,12 @@ namespace LearningDiary.Android
 
 				// A description is shown only when it adds something. It must differ from the
 				// name, not contain "record", and differ in length by more than one character. For
-				// example, with the name "Notes", the description "Note" is hidden. On a recycled
-				// view, a hidden description keeps whatever text the row had before.
+				// example, with the name "Notes", the description "Note" is hidden, also on a
+				// recycled view.
 				if (template.Name != template.Description && !template.Description.Contains ("record") && Math.Abs (template.Name.Length - template.Description.Length) > 1) {
 					view.FindViewById<TextView> (Resource.Id.description).Text = template.Description;
 				}
+				else view.FindViewById<TextView> (Resource.Id.description).Text = string.Empty;
 
 				return view;
 			}

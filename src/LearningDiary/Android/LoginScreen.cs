@@ -74,7 +74,7 @@ namespace LearningDiary.Android
             if (Common.Helpers.IsNetworkAvailable())
             {
                 var client = new RestClient(Common.Statics.ApiUrl);
-                var req = new RestRequest("authenticate", Method.GET);
+                var req = new RestRequest("authenticate", Method.POST);
                 req.AddParameter("email", inputEmail.Text );
                 req.AddParameter("password", inputPass.Text );
 

@@ -15,7 +15,7 @@ namespace LearningDiary.Android
         {
             base.OnCreate(savedInstanceState);
 
-            ActionBar.NavigationMode = ActionBarNavigationMode.Standard;
+            ActionBar.NavigationMode = ActionBarNavigationMode.Tabs;
             ActionBar.SetDisplayShowHomeEnabled(true);
             ActionBar.SetDisplayShowTitleEnabled(true);
 

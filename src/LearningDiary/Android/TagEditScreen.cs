@@ -117,12 +117,16 @@ namespace LearningDiary.Android
                 ParentRoleListAdaptor adaptor = new ParentRoleListAdaptor (this, Resource.Layout.support_simple_spinner_dropdown_item, ParentRoles);
 
                 typeSpinner.Adapter = adaptor;
-                // SetSelection may itself raise ItemSelected once the spinner is laid out, which
-                // would set AnythingChanged with no user edit.
+                // SetSelection may itself raise ItemSelected once the spinner is laid out; that
+                // keeps the same parent, so it is not taken as a change.
                 typeSpinner.SetSelection (selected);
                 // Position e indexes ParentRoles directly, because the adapter was built on that
                 // same list.
-                typeSpinner.ItemSelected += (sender, e) => { Tag.ParentId = ParentRoles [e.Position].TagId; SomethingChanged (); };
+                typeSpinner.ItemSelected += (sender, e) => {
+                    if (Tag.ParentId == ParentRoles [e.Position].TagId) return;
+                    Tag.ParentId = ParentRoles [e.Position].TagId;
+                    SomethingChanged ();
+                };
             }
         }
 

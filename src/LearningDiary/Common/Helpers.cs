@@ -106,9 +106,9 @@ namespace LearningDiary.Common
             if (settings.ProfessionId != 0)
             {
                 var prof = App.Database.Get<Profession>(settings.ProfessionId);
-                // TemplateIds is a comma-separated ID list; an empty or non-numeric entry makes
-                // Convert.ToInt32 throw.
-                int[] templateIds = prof.TemplateIds.Split(',').Select(i => Convert.ToInt32(i)).ToArray();
+                // TemplateIds is a comma-separated ID list; empty entries are skipped, so an empty
+                // list gives no templates, while a non-numeric entry makes Convert.ToInt32 throw.
+                int[] templateIds = prof.TemplateIds.Split(new[] {','}, StringSplitOptions.RemoveEmptyEntries).Select(i => Convert.ToInt32(i)).ToArray();
 
                 // Templates follow the order listed on the profession, e.g. "7,2,9" puts 7 first,
                 // not the template Weight.
@@ -319,9 +319,10 @@ namespace LearningDiary.Common
 
                 if (EndWithWholeWord && newLength < Text.Length)
                 {
-                    // Cuts back to the last space within the limit; with no space this gives -1,
-                    // which the check below replaces with the full text.
-                    newLength = Text.Substring(0, newLength).LastIndexOf(" ");
+                    // Cuts back to the last space within the limit; with no space there the cut
+                    // stays at the limit.
+                    var lastSpace = Text.Substring(0, newLength).LastIndexOf(" ");
+                    if (lastSpace > 0) newLength = lastSpace;
                 }
 
                 if (MaxLengthBeforeSpace > 0)

@@ -30,60 +30,70 @@ namespace LearningDiary.Common
             client.Timeout = 60000;
             var thread = new Thread(() =>
             {
-                var request = new RestRequest("templates");
-                
-                
-                var response = client.Execute<TemplatesResponse>(request);
-                if (response.ResponseStatus == ResponseStatus.Completed && response.StatusCode == HttpStatusCode.OK)
+                try
                 {
-                    var data = response.Data;
+                    var request = new RestRequest("templates");
+                
+                
+                    var response = client.Execute<TemplatesResponse>(request);
+                    if (response.ResponseStatus == ResponseStatus.Completed && response.StatusCode == HttpStatusCode.OK)
+                    {
+                        var data = response.Data;
 
-					// Writes to the Seed.db in the personal folder, the same path SeedPath
-					// returns, so CopyToMainDatabaseIfNeeded picks this copy up instead of the
-					// bundled asset.
-					var db = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Seed.db");
-					using (var conn = new SQLiteConnection(db, true))
-					{
-						conn.CreateTable<Template>();
-						conn.CreateTable<Property>();
-						conn.CreateTable<PropertyRegion>();
-						conn.CreateTable<Profession>();
+						// Writes to the Seed.db in the personal folder, the same path SeedPath
+						// returns, so CopyToMainDatabaseIfNeeded picks this copy up instead of the
+						// bundled asset.
+						var db = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Seed.db");
+						using (var conn = new SQLiteConnection(db, true))
+						{
+							conn.CreateTable<Template>();
+							conn.CreateTable<Property>();
+							conn.CreateTable<PropertyRegion>();
+							conn.CreateTable<Profession>();
 						
-						// Tables are emptied before inserting so the file holds exactly the
-						// server's set; rows left over from an older download would otherwise
-						// remain.
-						conn.DeleteAll<Template>();
-						conn.DeleteAll<Property>();
-						conn.DeleteAll<PropertyRegion>();
-						conn.DeleteAll<Profession>();
-						foreach (var obj in data.Templates)
-						{
-							conn.Insert(obj);
+							// Tables are emptied before inserting so the file holds exactly the
+							// server's set; rows left over from an older download would otherwise
+							// remain.
+							conn.DeleteAll<Template>();
+							conn.DeleteAll<Property>();
+							conn.DeleteAll<PropertyRegion>();
+							conn.DeleteAll<Profession>();
+							foreach (var obj in data.Templates)
+							{
+								conn.Insert(obj);
+							}
+							foreach (var obj in data.Properties)
+							{
+								conn.Insert(obj);
+							}
+							foreach (var obj in data.PropertyRegions)
+							{
+								conn.Insert(obj);
+							}
+							foreach (var obj in data.Professions)
+							{
+								conn.Insert(obj);
+							}
 						}
-						foreach (var obj in data.Properties)
-						{
-							conn.Insert(obj);
-						}
-						foreach (var obj in data.PropertyRegions)
-						{
-							conn.Insert(obj);
-						}
-						foreach (var obj in data.Professions)
-						{
-							conn.Insert(obj);
-						}
-					}
 					
-                    Console.WriteLine("Seed database updated with " + data.Templates.Count() + " templates");
-                    Console.WriteLine("Remember the new seed.db file is in the simulator not in the Xamarin project");
-                    Console.WriteLine(db);
+                        Console.WriteLine("Seed database updated with " + data.Templates.Count() + " templates");
+                        Console.WriteLine("Remember the new seed.db file is in the simulator not in the Xamarin project");
+                        Console.WriteLine(db);
+                    }
+                    else
+                    {
+                        Console.WriteLine("Response status: " + response.ResponseStatus);
+                        Console.WriteLine(response.Content.ToString());
+                    }
                 }
-                else
+                catch (Exception e)
                 {
-                    Console.WriteLine("Response status: " + response.ResponseStatus);
-                    Console.WriteLine(response.Content.ToString());
+                    Console.WriteLine(e.Message);
                 }
-				Helpers.ShowActivityIndicator(false);
+                finally
+                {
+					Helpers.ShowActivityIndicator(false);
+                }
             });
             thread.Start();
         }

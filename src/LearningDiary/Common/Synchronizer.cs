@@ -173,7 +173,7 @@ public class Synchronizer
                             });
                         }
                         
-                        System.Console.WriteLine ("Commit finished at " + DateTime.Now + " for modified resource " + data.LocalResourceId);
+                        System.Console.WriteLine ("Commit finished at " + DateTime.Now + " for modified resource " + r.ResourceId);
                     } else {
                         Console.WriteLine ("Response status: " + response.ResponseStatus);
                         Console.WriteLine (response.Content.ToString ());
