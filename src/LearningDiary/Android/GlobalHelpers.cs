@@ -298,7 +298,7 @@ namespace LearningDiary.Android
 			var view = inflater.Inflate (Resource.Layout.new_resource_dialog, container, false);
             Dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
 
-			((TextView)view.FindViewById <TextView> (Resource.Id.closeText)).Click += delegate {
+			view.FindViewById <TextView> (Resource.Id.closeText).Click += delegate {
 				Dismiss ();
 			};
 
@@ -386,8 +386,8 @@ namespace LearningDiary.Android
             Button roleButton = view.FindViewById <Button> (Resource.Id.role);
             Button tagButton = view.FindViewById <Button> (Resource.Id.tag);
 
-			((Button)roleButton).Click += (sender, e) => { if (OptionChosen != null) OptionChosen(TagOrRole.Role); Dismiss (); };
-			((Button)tagButton).Click += (sender, e) => { if (OptionChosen != null) OptionChosen(TagOrRole.Tag); Dismiss (); };
+			roleButton.Click += (sender, e) => { if (OptionChosen != null) OptionChosen(TagOrRole.Role); Dismiss (); };
+			tagButton.Click += (sender, e) => { if (OptionChosen != null) OptionChosen(TagOrRole.Tag); Dismiss (); };
 
 			return view;
 		}
