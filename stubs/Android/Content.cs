@@ -140,7 +140,7 @@ namespace Android.Content.Res
 
 namespace Android.OS
 {
-    public enum BuildVersionCodes { M = 23 }
+    public enum BuildVersionCodes { Lollipop = 21, M = 23 }
 
     public class Bundle
     {

@@ -55,7 +55,7 @@ namespace LearningDiary.Android
 
         public static bool IsMaterialTheme()
         {
-            return ((int)Build.VERSION.SdkInt >= 21); // Lollipop
+            return Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop;
         }
 
         public static void RankForWords(this GarraTro.RestModels.Resource r, string[] words)
