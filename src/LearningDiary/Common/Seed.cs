@@ -105,8 +105,8 @@ namespace LearningDiary.Common
 		public static void CopyToMainDatabaseIfNeeded()
 		{
 			//if we have no templates we assume we've never loaded seed data
-            var count = App.Database.Table<Template>().Any();
-            if (!count) {
+            var hasTemplates = App.Database.Table<Template>().Any();
+            if (!hasTemplates) {
                 using (var conn = new SQLiteConnection(Statics.SeedPath, true))
                 {
                     // Clears the other seed tables too, so a partial earlier copy cannot leave

@@ -68,7 +68,7 @@ public class Synchronizer
             Helpers.ShowActivityIndicator (true);
 			var thread = new Thread(() =>
 			{    
-                var resourceIdChanges = new List<EntityIdChange>();
+                var idChanges = new List<EntityIdChange>();
 				// upload tags
 				var tags = App.Database.Query<Tag>("SELECT * FROM Tag WHERE ModifiedSinceLastSync=1 AND IsParent=1");
 				foreach (var t in tags) {
@@ -84,7 +84,7 @@ public class Synchronizer
 						UpdateTagId (data.LocalTagId, data.ServerTagId);
 						
 						if (data.ServerTagId != data.LocalTagId) {
-							resourceIdChanges.Add(new EntityIdChange {
+							idChanges.Add(new EntityIdChange {
 								NewId = data.ServerTagId,
 								OldId = data.LocalTagId
 							}); 
@@ -110,7 +110,7 @@ public class Synchronizer
                         UpdateTagId (data.LocalTagId, data.ServerTagId);
                         
                         if (data.ServerTagId != data.LocalTagId) {
-                            resourceIdChanges.Add(new EntityIdChange {
+                            idChanges.Add(new EntityIdChange {
                                 NewId = data.ServerTagId,
                                 OldId = data.LocalTagId
                             });
@@ -124,14 +124,14 @@ public class Synchronizer
                 }
                 
                 // HANDLE CHANGED IDS DUE TO TAG UPDATES
-                if (resourceIdChanges.Any() && OnTagIdsChanged != null)
-                    OnTagIdsChanged(resourceIdChanges);   
+                if (idChanges.Any() && OnTagIdsChanged != null)
+                    OnTagIdsChanged(idChanges);   
 
                 // upload resources 
                 var resources = App.Database.Query<Resource>("SELECT * FROM Resource WHERE ModifiedSinceLastSync=1");
                 // A fresh list, so resource id changes are reported separately from the tag id
                 // changes already raised.
-                resourceIdChanges = new List<EntityIdChange>();
+                idChanges = new List<EntityIdChange>();
                 foreach (var r in resources) {
 					var request = new RestRequest("resources", Method.POST);
                     request.RequestFormat = DataFormat.Json;
@@ -160,7 +160,7 @@ public class Synchronizer
                                 data.LocalResourceId
                             });
                             if (data.ServerResourceId != data.LocalResourceId) {
-                                resourceIdChanges.Add(new EntityIdChange {
+                                idChanges.Add(new EntityIdChange {
                                     NewId = data.ServerResourceId,
                                     OldId = data.LocalResourceId
                                 });
@@ -181,8 +181,8 @@ public class Synchronizer
                 }
                 
                 // HANDLE CHANGED IDS DUE TO RESOURCE UPDATES
-                if (resourceIdChanges.Any() && OnResourceIdsChanged != null)
-                    OnResourceIdsChanged(resourceIdChanges);
+                if (idChanges.Any() && OnResourceIdsChanged != null)
+                    OnResourceIdsChanged(idChanges);
                             
                 // retrieve any changes from server
 				var request2 = new RestRequest("learningdiary", Method.GET);
