@@ -17,7 +17,7 @@ namespace LearningDiary.Android
         public static List<GenericOption> TagsToGenericOptions(List<Tag> allTagsAndRoles, int selectedId = 0)
         {
             // added in for backwards compatibility
-            return AndroidHelpers.TagsToGenericOptions(allTagsAndRoles, new List<int> { selectedId }.ToArray());
+            return TagsToGenericOptions(allTagsAndRoles, new[] { selectedId });
         }
 
         public static List<GenericOption> TagsToGenericOptions(List<Tag> allTagsAndRoles, int[] selectedIds)

@@ -41,11 +41,10 @@ namespace LearningDiary.Common
         /// <returns></returns>
         public static int NextLocalId<T>()
         {
-            int minId = 0;
             var entityName = EntityName<T>();
 
             // IFNULL turns an empty table into 0, so the first local ID is -1.
-            minId = App.Database.ExecuteScalar<int>("SELECT IFNULL(MIN (" + entityName + "Id),0) FROM " + entityName);
+            var minId = App.Database.ExecuteScalar<int>("SELECT IFNULL(MIN (" + entityName + "Id),0) FROM " + entityName);
 
             //this probably won't happen, but just in case we have no local ID's whatsoever yet..
             if (minId > 0)

@@ -330,9 +330,7 @@ public class Synchronizer
                 IRestResponse<UserUpdateResponse> response = client.Execute<UserUpdateResponse>(request);
                 if (response.ResponseStatus == ResponseStatus.Completed && response.StatusCode == HttpStatusCode.OK)
                 {
-                    UserUpdateResponse data = response.Data;
                     Console.WriteLine("Profession updated at " + DateTime.Now);
-                   
                 }
                 else
                 {
